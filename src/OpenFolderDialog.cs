@@ -34,9 +34,7 @@ internal class OpenFolderDialog : IDisposable
 
             if (dialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
             {
-                // This branch stores the picked path in Title, not Folder, so Folder stays unset
-                // after this dialog.
-                this.Title = dialog.SelectedPath;
+                this.Folder = dialog.SelectedPath;
                 return System.Windows.Forms.DialogResult.OK;
             }
             else

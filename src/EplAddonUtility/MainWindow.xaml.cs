@@ -1582,8 +1582,9 @@ namespace EplAddonUtility
 
 
                     // A trailing backslash is removed so that CreateSubdirectory gets a plain
-                    // folder path.
-                    DirectoryInfo di = new DirectoryInfo(sOldPath);
+                    // folder path. Saving without a folder builds no folder tree: di stays null
+                    // and only the XML entries are written.
+                    DirectoryInfo di = addFolder ? new DirectoryInfo(sOldPath) : null;
                     if (sOldPath.EndsWith(@"\"))
                     {
                         di = new DirectoryInfo(sOldPath.Substring(0, sOldPath.Length - 1));
@@ -1627,62 +1628,62 @@ namespace EplAddonUtility
                             // "_". For example, "DXF__DWG" becomes "DXF_DWG". Renaming a caption
                             // therefore renames the folder on disk.
                             generateXMLMasterdataPath("Projects", m_currentAddon.Path + @"\" + m_currentAddon.Name + @"\" + checkBoxProjects.Content.ToString().Replace("__", "_"), doc, ndLEV3);
-                            di.CreateSubdirectory(m_currentAddon.Name + @"\" + checkBoxProjects.Content.ToString().Replace("__", "_"));
+                            di?.CreateSubdirectory(m_currentAddon.Name + @"\" + checkBoxProjects.Content.ToString().Replace("__", "_"));
                         }
                         if (checkBoxTemplates.IsChecked == true)
                         {
                             generateXMLMasterdataPath("Templates", m_currentAddon.Path + @"\" + m_currentAddon.Name + @"\" + checkBoxTemplates.Content.ToString().Replace("__", "_"), doc, ndLEV3);
-                            di.CreateSubdirectory(m_currentAddon.Name + @"\" + checkBoxTemplates.Content.ToString().Replace("__", "_"));
+                            di?.CreateSubdirectory(m_currentAddon.Name + @"\" + checkBoxTemplates.Content.ToString().Replace("__", "_"));
                         }
                         if (checkBoxSymbols.IsChecked == true)
                         {
                             generateXMLMasterdataPath("Symbols", m_currentAddon.Path + @"\" + m_currentAddon.Name + @"\" + checkBoxSymbols.Content.ToString().Replace("__", "_"), doc, ndLEV3);
-                            di.CreateSubdirectory(m_currentAddon.Name + @"\" + checkBoxSymbols.Content.ToString().Replace("__", "_"));
+                            di?.CreateSubdirectory(m_currentAddon.Name + @"\" + checkBoxSymbols.Content.ToString().Replace("__", "_"));
                         }
                         if (checkBoxForms.IsChecked == true)
                         {
                             generateXMLMasterdataPath("Forms", m_currentAddon.Path + @"\" + m_currentAddon.Name + @"\" + checkBoxForms.Content.ToString().Replace("__", "_"), doc, ndLEV3);
-                            di.CreateSubdirectory(m_currentAddon.Name + @"\" + checkBoxForms.Content.ToString().Replace("__", "_"));
+                            di?.CreateSubdirectory(m_currentAddon.Name + @"\" + checkBoxForms.Content.ToString().Replace("__", "_"));
                         }
                         if (checkBoxFrames.IsChecked == true)
                         {
                             generateXMLMasterdataPath("Frames", m_currentAddon.Path + @"\" + m_currentAddon.Name + @"\" + checkBoxFrames.Content.ToString().Replace("__", "_"), doc, ndLEV3);
-                            di.CreateSubdirectory(m_currentAddon.Name + @"\" + checkBoxFrames.Content.ToString().Replace("__", "_"));
+                            di?.CreateSubdirectory(m_currentAddon.Name + @"\" + checkBoxFrames.Content.ToString().Replace("__", "_"));
                         }
                         if (checkBoxFctDefs.IsChecked == true)
                         {
                             generateXMLMasterdataPath("FctDefs", m_currentAddon.Path + @"\" + m_currentAddon.Name + @"\" + checkBoxFctDefs.Content.ToString().Replace("__", "_"), doc, ndLEV3);
-                            di.CreateSubdirectory(m_currentAddon.Name + @"\" + checkBoxFctDefs.Content.ToString().Replace("__", "_"));
+                            di?.CreateSubdirectory(m_currentAddon.Name + @"\" + checkBoxFctDefs.Content.ToString().Replace("__", "_"));
                         }
                         if (checkBoxMacros.IsChecked == true)
                         {
                             generateXMLMasterdataPath("Macros", m_currentAddon.Path + @"\" + m_currentAddon.Name + @"\" + checkBoxMacros.Content.ToString().Replace("__", "_"), doc, ndLEV3);
-                            di.CreateSubdirectory(m_currentAddon.Name + @"\" + checkBoxMacros.Content.ToString().Replace("__", "_"));
+                            di?.CreateSubdirectory(m_currentAddon.Name + @"\" + checkBoxMacros.Content.ToString().Replace("__", "_"));
                         }
                         if (checkBoxImages.IsChecked == true)
                         {
                             generateXMLMasterdataPath("Images", m_currentAddon.Path + @"\" + m_currentAddon.Name + @"\" + checkBoxImages.Content.ToString().Replace("__", "_"), doc, ndLEV3);
-                            di.CreateSubdirectory(m_currentAddon.Name + @"\" + checkBoxImages.Content.ToString().Replace("__", "_"));
+                            di?.CreateSubdirectory(m_currentAddon.Name + @"\" + checkBoxImages.Content.ToString().Replace("__", "_"));
                         }
                         if (checkBoxDXFDWG.IsChecked == true)
                         {
                             generateXMLMasterdataPath("DXFDWG", m_currentAddon.Path + @"\" + m_currentAddon.Name + @"\" + checkBoxDXFDWG.Content.ToString().Replace("__", "_"), doc, ndLEV3);
-                            di.CreateSubdirectory(m_currentAddon.Name + @"\" + checkBoxDXFDWG.Content.ToString().Replace("__", "_"));
+                            di?.CreateSubdirectory(m_currentAddon.Name + @"\" + checkBoxDXFDWG.Content.ToString().Replace("__", "_"));
                         }
                         if (checkBoxTranslations.IsChecked == true)
                         {
                             generateXMLMasterdataPath("Translations", m_currentAddon.Path + @"\" + m_currentAddon.Name + @"\" + checkBoxTranslations.Content.ToString().Replace("__", "_"), doc, ndLEV3);
-                            di.CreateSubdirectory(m_currentAddon.Name + @"\" + checkBoxTranslations.Content.ToString().Replace("__", "_"));
+                            di?.CreateSubdirectory(m_currentAddon.Name + @"\" + checkBoxTranslations.Content.ToString().Replace("__", "_"));
                         }
                         if (checkBoxArticles.IsChecked == true)
                         {
                             generateXMLMasterdataPath("Articles", m_currentAddon.Path + @"\" + m_currentAddon.Name + @"\" + checkBoxArticles.Content.ToString().Replace("__", "_"), doc, ndLEV3);
-                            di.CreateSubdirectory(m_currentAddon.Name + @"\" + checkBoxArticles.Content.ToString().Replace("__", "_"));
+                            di?.CreateSubdirectory(m_currentAddon.Name + @"\" + checkBoxArticles.Content.ToString().Replace("__", "_"));
                         }
                         if (checkBoxMechanicalModels.IsChecked == true)
                         {
                             generateXMLMasterdataPath("MechanicalModels", m_currentAddon.Path + @"\" + m_currentAddon.Name + @"\" + checkBoxMechanicalModels.Content.ToString().Replace("__", "_"), doc, ndLEV3);
-                            di.CreateSubdirectory(m_currentAddon.Name + @"\" + checkBoxMechanicalModels.Content.ToString().Replace("__", "_"));
+                            di?.CreateSubdirectory(m_currentAddon.Name + @"\" + checkBoxMechanicalModels.Content.ToString().Replace("__", "_"));
                         }
                     }
 
@@ -1709,22 +1710,22 @@ namespace EplAddonUtility
                         if (checkBoxScripts.IsChecked == true)
                         {
                             generateXMLMasterdataPath("Scripts", m_currentAddon.Path + @"\" + m_currentAddon.Name + @"\" + checkBoxScripts.Content.ToString().Replace("__", "_"), doc, ndLEV2);
-                            di.CreateSubdirectory(m_currentAddon.Name + @"\" + checkBoxScripts.Content.ToString().Replace("__", "_"));
+                            di?.CreateSubdirectory(m_currentAddon.Name + @"\" + checkBoxScripts.Content.ToString().Replace("__", "_"));
                         }
                         if (checkBoxExternalDocuments.IsChecked == true)
                         {
                             generateXMLMasterdataPath("ExternalDocuments", m_currentAddon.Path + @"\" + m_currentAddon.Name + @"\" + checkBoxExternalDocuments.Content.ToString().Replace("__", "_"), doc, ndLEV2);
-                            di.CreateSubdirectory(m_currentAddon.Name + @"\" + checkBoxExternalDocuments.Content.ToString().Replace("__", "_"));
+                            di?.CreateSubdirectory(m_currentAddon.Name + @"\" + checkBoxExternalDocuments.Content.ToString().Replace("__", "_"));
                         }
                         if (checkBoxScheme.IsChecked == true)
                         {
                             generateXMLMasterdataPath("Scheme", m_currentAddon.Path + @"\" + m_currentAddon.Name + @"\" + checkBoxScheme.Content.ToString().Replace("__", "_"), doc, ndLEV2);
-                            di.CreateSubdirectory(m_currentAddon.Name + @"\" + checkBoxScheme.Content.ToString().Replace("__", "_"));
+                            di?.CreateSubdirectory(m_currentAddon.Name + @"\" + checkBoxScheme.Content.ToString().Replace("__", "_"));
                         }
                         if (checkBoxXML.IsChecked == true)
                         {
                             generateXMLMasterdataPath("XML", m_currentAddon.Path + @"\" + m_currentAddon.Name + @"\" + checkBoxXML.Content.ToString().Replace("__", "_"), doc, ndLEV2);
-                            di.CreateSubdirectory(m_currentAddon.Name + @"\" + checkBoxXML.Content.ToString().Replace("__", "_"));
+                            di?.CreateSubdirectory(m_currentAddon.Name + @"\" + checkBoxXML.Content.ToString().Replace("__", "_"));
                         }
                     }
 
@@ -1745,27 +1746,27 @@ namespace EplAddonUtility
                         if (checkBoxPPEMasterdata.IsChecked == true)
                         {
                             generateXMLMasterdataPath("FolderMD", m_currentAddon.Path + @"\" + m_currentAddon.Name + @"\" + checkBoxPPEMasterdata.Content.ToString().Replace("__", "_"), doc, ndLEV1);
-                            di.CreateSubdirectory(m_currentAddon.Name + @"\" + checkBoxPPEMasterdata.Content.ToString().Replace("__", "_"));
+                            di?.CreateSubdirectory(m_currentAddon.Name + @"\" + checkBoxPPEMasterdata.Content.ToString().Replace("__", "_"));
                         }
                         if (checkBoxPPELists.IsChecked == true)
                         {
                             generateXMLMasterdataPath("FolderLists", m_currentAddon.Path + @"\" + m_currentAddon.Name + @"\" + checkBoxPPELists.Content.ToString().Replace("__", "_"), doc, ndLEV1);
-                            di.CreateSubdirectory(m_currentAddon.Name + @"\" + checkBoxPPELists.Content.ToString().Replace("__", "_"));
+                            di?.CreateSubdirectory(m_currentAddon.Name + @"\" + checkBoxPPELists.Content.ToString().Replace("__", "_"));
                         }
                         if (checkBoxPPEForms.IsChecked == true)
                         {
                             generateXMLMasterdataPath("FolderForms", m_currentAddon.Path + @"\" + m_currentAddon.Name + @"\" + checkBoxPPEForms.Content.ToString().Replace("__", "_"), doc, ndLEV1);
-                            di.CreateSubdirectory(m_currentAddon.Name + @"\" + checkBoxPPEForms.Content.ToString().Replace("__", "_"));
+                            di?.CreateSubdirectory(m_currentAddon.Name + @"\" + checkBoxPPEForms.Content.ToString().Replace("__", "_"));
                         }
                         if (checkBoxPPEDWG.IsChecked == true)
                         {
                             generateXMLMasterdataPath("FolderDWG", m_currentAddon.Path + @"\" + m_currentAddon.Name + @"\" + checkBoxPPEDWG.Content.ToString().Replace("__", "_"), doc, ndLEV1);
-                            di.CreateSubdirectory(m_currentAddon.Name + @"\" + checkBoxPPEDWG.Content.ToString().Replace("__", "_"));
+                            di?.CreateSubdirectory(m_currentAddon.Name + @"\" + checkBoxPPEDWG.Content.ToString().Replace("__", "_"));
                         }
                         if (checkBoxPPEMacros.IsChecked == true)
                         {
                             generateXMLMasterdataPath("FolderMacros", m_currentAddon.Path + @"\" + m_currentAddon.Name + @"\" + checkBoxPPEMacros.Content.ToString().Replace("__", "_"), doc, ndLEV1);
-                            di.CreateSubdirectory(m_currentAddon.Name + @"\" + checkBoxPPEMacros.Content.ToString().Replace("__", "_"));
+                            di?.CreateSubdirectory(m_currentAddon.Name + @"\" + checkBoxPPEMacros.Content.ToString().Replace("__", "_"));
                         }
                     }
                 }
@@ -1954,10 +1955,8 @@ namespace EplAddonUtility
                     doc.Save(sToolbarXML);
                 }
 
-
+                m_dataChanged = false;
             }
-            // Clears the dirty flag even when the save was cancelled or nothing was written.
-            m_dataChanged = false;
         }
 
         /// <summary>
@@ -2989,8 +2988,8 @@ namespace EplAddonUtility
                     {
                         affectedNames.Add(oldName.Replace(@"\", string.Empty));
                         oldInstallName.Add(installXML);
-                        oldAPIName.Add(installXML.Replace(@"\install.xml", oldName + "_API.xml"));
-                        oldScriptName.Add(installXML.Replace(@"\install.xml", oldName + "_SCRIPT.xml"));
+                        oldAPIName.Add(installXML.Replace(@"\install.xml", @"\" + oldName + "_API.xml"));
+                        oldScriptName.Add(installXML.Replace(@"\install.xml", @"\" + oldName + "_SCRIPT.xml"));
                     }
                 }
 

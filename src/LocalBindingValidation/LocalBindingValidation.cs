@@ -21,8 +21,7 @@ namespace LocalBindingValidation
                 // rules.
                 return new ValidationResult(false, Application.Current.Resources["ToolTip_Name_NonEmpty"]);
             }
-            // Only the space character is checked at the ends; tabs survive this check.
-            if (stringValue.StartsWith(" ") || stringValue.EndsWith(" "))
+            if (char.IsWhiteSpace(stringValue[0]) || char.IsWhiteSpace(stringValue[stringValue.Length - 1]))
             {
                 return new ValidationResult(false, (string)Application.Current.Resources["ToolTip_Name_WithoutLeadingOrTrailingWhitespace"]);
             }
