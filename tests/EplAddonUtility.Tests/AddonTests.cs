@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using Xunit;
 
@@ -15,8 +16,12 @@ public class AddonTests
         addon.Path = @"C:\Addons\";
         Assert.Equal(@"C:\Addons\MyAddon\CFG\", addon.Preview);
 
+        // The bound preview box refreshes only when a name edit raises "Preview".
+        List<string> raised = new List<string>();
+        addon.PropertyChanged += (sender, e) => raised.Add(e.PropertyName);
         addon.Name = string.Empty;
         Assert.Equal(string.Empty, addon.Preview);
+        Assert.Contains("Preview", raised);
     }
 
     [Fact]
@@ -29,6 +34,14 @@ public class AddonTests
         Assert.True(addon.PathExists);
 
         addon.Path = Path.Combine(existing, Path.GetRandomFileName());
+        Assert.False(addon.PathExists);
+
+        // The start and New set an empty path: it counts as missing instead of throwing.
+        addon.Path = existing;
+        addon.Path = string.Empty;
+        Assert.False(addon.PathExists);
+        addon.Path = existing;
+        addon.Path = null;
         Assert.False(addon.PathExists);
     }
 }
