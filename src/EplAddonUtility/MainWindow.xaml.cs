@@ -797,8 +797,9 @@ namespace EplAddonUtility
             borderVersions.BorderBrush = new SolidColorBrush(Colors.Silver);
 
             dataGridVersions.Focus();
-            // The new row is always the last item, because Add appends to the collection.
-            object item = dataGridVersions.Items[dataGridVersions.Items.Count - 1];
+            // The new row is the collection's last item, because Add appends to it; the grid's
+            // own order may differ when it is sorted.
+            object item = m_currentAddon.AllowedVersions[m_currentAddon.AllowedVersions.Count - 1];
             DataGridCellInfo cell = new DataGridCellInfo(item, dataGridVersions.Columns[0]);
             dataGridVersions.CurrentCell = cell;
             dataGridVersions.ScrollIntoView(item);
@@ -812,7 +813,7 @@ namespace EplAddonUtility
             // way.
             if (dataGridVersions.SelectedIndex > -1)
             {
-                m_currentAddon.AllowedVersions.RemoveAt(dataGridVersions.SelectedIndex);
+                m_currentAddon.AllowedVersions.Remove((AllowedVersion)dataGridVersions.SelectedItem);
             }
 
             if (m_currentAddon.AllowedVersions.Count == 0)
@@ -831,7 +832,7 @@ namespace EplAddonUtility
             m_currentAddon.Addins.Add(new Addin(""));
 
             dataGridAddins.Focus();
-            object item = dataGridAddins.Items[dataGridAddins.Items.Count - 1];
+            object item = m_currentAddon.Addins[m_currentAddon.Addins.Count - 1];
             DataGridCellInfo cell = new DataGridCellInfo(item, dataGridAddins.Columns[0]);
             dataGridAddins.CurrentCell = cell;
             dataGridAddins.ScrollIntoView(item);
@@ -843,7 +844,7 @@ namespace EplAddonUtility
             m_dataChanged = true;
             if (dataGridAddins.SelectedIndex > -1)
             {
-                m_currentAddon.Addins.RemoveAt(dataGridAddins.SelectedIndex);
+                m_currentAddon.Addins.Remove((Addin)dataGridAddins.SelectedItem);
             }
         }
 
@@ -878,7 +879,7 @@ namespace EplAddonUtility
             m_currentAddon.Scripts.Add(new Script(""));
 
             dataGridScripts.Focus();
-            object item = dataGridScripts.Items[dataGridScripts.Items.Count - 1];
+            object item = m_currentAddon.Scripts[m_currentAddon.Scripts.Count - 1];
             DataGridCellInfo cell = new DataGridCellInfo(item, dataGridScripts.Columns[0]);
             dataGridScripts.CurrentCell = cell;
             dataGridScripts.ScrollIntoView(item);
@@ -890,7 +891,7 @@ namespace EplAddonUtility
             m_dataChanged = true;
             if (dataGridScripts.SelectedIndex > -1)
             {
-                m_currentAddon.Scripts.RemoveAt(dataGridScripts.SelectedIndex);
+                m_currentAddon.Scripts.Remove((Script)dataGridScripts.SelectedItem);
             }
         }
 
@@ -925,7 +926,7 @@ namespace EplAddonUtility
             m_currentAddon.Toolbars.Add(new Toolbar(""));
 
             dataGridToolbars.Focus();
-            object item = dataGridToolbars.Items[dataGridToolbars.Items.Count - 1];
+            object item = m_currentAddon.Toolbars[m_currentAddon.Toolbars.Count - 1];
             DataGridCellInfo cell = new DataGridCellInfo(item, dataGridToolbars.Columns[0]);
             dataGridToolbars.CurrentCell = cell;
             dataGridToolbars.ScrollIntoView(item);
@@ -937,7 +938,7 @@ namespace EplAddonUtility
             m_dataChanged = true;
             if (dataGridToolbars.SelectedIndex > -1)
             {
-                m_currentAddon.Toolbars.RemoveAt(dataGridToolbars.SelectedIndex);
+                m_currentAddon.Toolbars.Remove((Toolbar)dataGridToolbars.SelectedItem);
             }
         }
 
@@ -1819,13 +1820,13 @@ namespace EplAddonUtility
 
                     for (int i = 0; i < m_currentAddon.Addins.Count; i++)
                     {
-                        // Empty filenames are skipped. A trailing ".dll" is removed, so "Foo.dll"
-                        // is written as "Foo". The importer adds ".dll" back on.
+                        // Empty filenames are skipped. A trailing ".dll" in any case is removed, so
+                        // "Foo.dll" is written as "Foo". The importer adds ".dll" back on.
                         if (m_currentAddon.Addins[i].Filename != string.Empty)
                         {
                             ndVal1 = doc.CreateElement("Val");
                             string sAddinName = "";
-                            if (m_currentAddon.Addins[i].Filename.EndsWith(".dll"))
+                            if (m_currentAddon.Addins[i].Filename.ToUpper().EndsWith(".DLL"))
                             {
                                 sAddinName = m_currentAddon.Addins[i].Filename.Substring(0, m_currentAddon.Addins[i].Filename.Length - 4);
                             }
@@ -2971,6 +2972,7 @@ namespace EplAddonUtility
                 ArrayList oldInstallName = new ArrayList();
                 ArrayList oldAPIName = new ArrayList();
                 ArrayList oldScriptName = new ArrayList();
+                ArrayList oldToolbarName = new ArrayList();
 
                 // searchDirectory looks in the subfolders of sFolder, not in sFolder itself. Files
                 // are expected at <folder>\<Name>\CFG\install.xml.
@@ -2990,6 +2992,7 @@ namespace EplAddonUtility
                         oldInstallName.Add(installXML);
                         oldAPIName.Add(installXML.Replace(@"\install.xml", @"\" + oldName + "_API.xml"));
                         oldScriptName.Add(installXML.Replace(@"\install.xml", @"\" + oldName + "_SCRIPT.xml"));
+                        oldToolbarName.Add(installXML.Replace(@"\install.xml", @"\" + oldName + "_TOOLBAR.xml"));
                     }
                 }
 
@@ -3015,8 +3018,8 @@ namespace EplAddonUtility
                         for (int i = 0; i < oldInstallName.Count; i++)
                         {
                             // Every occurrence of the dotted name in install.xml is replaced,
-                            // wherever it appears. In the API and script files only the Setting
-                            // name attribute is changed.
+                            // wherever it appears. In the API, script and toolbar files only the
+                            // Setting name attribute is changed.
                             replaceInFile(oldInstallName[i].ToString(), affectedNames[i].ToString(), affectedNames[i].ToString().Replace(".", "_"));
 
 
@@ -3036,6 +3039,14 @@ namespace EplAddonUtility
                             {
                                 replaceInFile(oldScriptName[i].ToString(), "<Setting name=\"" + affectedNames[i].ToString() + "\"", "<Setting name=\"" + affectedNames[i].ToString().Replace(".", "_") + "\"");
                                 fiXML.MoveTo(sFolder + @"\" + affectedNames[i].ToString() + @"\CFG\" + affectedNames[i].ToString().Replace(".", "_") + @"_SCRIPT.xml");
+                            }
+                            fiXML = null;
+
+                            fiXML = new FileInfo(oldToolbarName[i].ToString());
+                            if (fiXML.Exists == true)
+                            {
+                                replaceInFile(oldToolbarName[i].ToString(), "<Setting name=\"" + affectedNames[i].ToString() + "\"", "<Setting name=\"" + affectedNames[i].ToString().Replace(".", "_") + "\"");
+                                fiXML.MoveTo(sFolder + @"\" + affectedNames[i].ToString() + @"\CFG\" + affectedNames[i].ToString().Replace(".", "_") + @"_TOOLBAR.xml");
                             }
                             fiXML = null;
 
