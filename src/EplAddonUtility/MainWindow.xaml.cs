@@ -2100,6 +2100,7 @@ namespace EplAddonUtility
                 {
                     string multiVal = @"Default/Val";
                     bool isNewVersion = false;
+                    bool bReplaceDots = false;
 
                     XmlNode ndSettinngs = doc.SelectSingleNode(@"/Settings");
                     // format="2" files hold Val elements directly. Older files wrap them in
@@ -2116,7 +2117,9 @@ namespace EplAddonUtility
                     {
                         string moduleName = ndLEV1.Attributes.GetNamedItem("name").InnerText;
                         // A dot in the name is replaced with "_" only if the user agrees.
-                        // Otherwise the name is kept as it is.
+                        // Otherwise the name is kept as it is. The companion files and the
+                        // masterdata still carry the stored name, so it is replaced only after
+                        // they have been read.
                         if (moduleName.IndexOf(".") > -1)
                         {
                             string msg = string.Empty;
@@ -2125,7 +2128,7 @@ namespace EplAddonUtility
                             title = (string)this.FindResource("Open_InvalidNameTitle");
                             if (MsgBox.Show(msg, title, MessageBoxButtons.YesNo) == System.Windows.Forms.DialogResult.Yes)
                             {
-                                moduleName = moduleName.Replace(".", "_");
+                                bReplaceDots = true;
                             }
                         }
                         m_currentAddon.Name = moduleName;
@@ -2864,6 +2867,11 @@ namespace EplAddonUtility
                         msg = ((string)this.FindResource("Open_InvalidExtraData")).Replace("$FILENAME", sXMLImportPath) + "\n" + sb.ToString();
                         title = (string)this.FindResource("Open_InvalidExtraDataTitle");
                         MsgBox.Show(msg, title, MessageBoxButtons.OK);
+                    }
+
+                    if (bReplaceDots)
+                    {
+                        m_currentAddon.Name = m_currentAddon.Name.Replace(".", "_");
                     }
                 }
                 else
