@@ -2071,6 +2071,10 @@ namespace EplAddonUtility
 
                     m_sOpenInstallXMLPath = System.IO.Path.GetDirectoryName(sXMLImportPath);
                 }
+                else
+                {
+                    return;
+                }
             }
             if (sXMLImportPath != string.Empty)
             {
@@ -2084,7 +2088,19 @@ namespace EplAddonUtility
                 XmlDocument doc = new XmlDocument();
                 bool bIsValid = false;
 
-                doc.Load(sXMLImportPath);
+                try
+                {
+                    doc.Load(sXMLImportPath);
+                }
+                catch (XmlException)
+                {
+                    string msg = string.Empty;
+                    string title = string.Empty;
+                    msg = ((string)this.FindResource("Open_InvalidFile")).Replace("$FILENAME", sXMLImportPath);
+                    title = (string)this.FindResource("Open_InvalidFileTitle");
+                    MsgBox.Show(msg, title, MessageBoxButtons.OK);
+                    return;
+                }
                 foreach (XmlNode xmlNode in doc.ChildNodes)
                 {
                     // A file counts as an add-on install.xml only if some Setting anywhere in it
@@ -2171,8 +2187,8 @@ namespace EplAddonUtility
                                             }
                                         }
                                         m_currentAddon.Path = sXMLValue;
-                                        continue;
                                     }
+                                    continue;
                                 }
                                 if (ndSetting.InnerText.ToUpper().EndsWith(@"\CFG\") || ndSetting.InnerText.ToUpper().EndsWith(@"\CFG") || ndSetting.InnerText.ToUpper().EndsWith(@"/CFG/") || ndSetting.InnerText.ToUpper().EndsWith(@"/CFG"))
                                 {
@@ -2206,8 +2222,8 @@ namespace EplAddonUtility
                                             }
                                         }
                                         m_currentAddon.Path = sXMLValue;
-                                        continue;
                                     }
+                                    continue;
                                 }
 
 
@@ -2929,6 +2945,10 @@ namespace EplAddonUtility
                             break;
                         }
                     }
+                    if (bIsOk == true)
+                    {
+                        break;
+                    }
                 }
             }
             return bIsOk;
@@ -2956,6 +2976,10 @@ namespace EplAddonUtility
                             bIsOk = true;
                             break;
                         }
+                    }
+                    if (bIsOk == true)
+                    {
+                        break;
                     }
                 }
             }
@@ -3116,7 +3140,7 @@ namespace EplAddonUtility
             }
             catch (Exception excpt)
             {
-                Console.WriteLine(excpt.Message);
+                MsgBox.Show(excpt.Message);
             }
         }
 
@@ -3197,6 +3221,13 @@ namespace EplAddonUtility
                     }
                 }
                 while (bIsOk != true);
+
+                // Each import clears the form. If the user keeps unsaved changes, no file is
+                // touched and none is reported as adapted.
+                if (!clear())
+                {
+                    return;
+                }
 
                 for (int i = 0; i < installXMLs.Count; i++)
                 {

@@ -146,9 +146,9 @@ namespace LocalBindingValidation
                 int number;
                 if (!int.TryParse(part, NumberStyles.Integer, cultureInfo.NumberFormat, out number))
                 {
-                    // "*" is accepted only in the last two parts: "1.*.*" and "1.2.*" pass,
-                    // "*.1.2" fails.
-                    if ((part.Equals("*")) && ((i == parts.Length - 1) || ((i == parts.Length - 2))))
+                    // "*" is accepted only in the last two parts, and in the middle one only
+                    // before another "*": "1.*.*" and "1.2.*" pass, "*.1.2" and "1.*.2" fail.
+                    if ((part.Equals("*")) && ((i == parts.Length - 1) || ((i == parts.Length - 2) && parts[i + 1].Equals("*"))))
                     {
                         // A wildcard counts as 0 so it passes the range checks below.
                         number = 0;
