@@ -3117,7 +3117,7 @@ namespace EplAddonUtility
 
         /// <summary>
         /// Adds the matches from every subfolder of sDir to arrLst, not counting sDir itself.
-        /// Errors such as access denied are written to the console and stop the search of that
+        /// Errors such as access denied are shown in a message box and stop the search of that
         /// branch.
         /// </summary>
         private void searchDirectory(string sDir, string pattern, bool recursive, ArrayList arrLst)
