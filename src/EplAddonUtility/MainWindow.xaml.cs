@@ -152,16 +152,16 @@ namespace EplAddonUtility
             textBoxName.GetBindingExpression(TextBox.TextProperty).UpdateSource();
             textBoxVersion.GetBindingExpression(TextBox.TextProperty).UpdateSource();
 
-            textBoxPath.TextChanged += Window_DataContextChanged;
-            textBoxName.TextChanged += Window_DataContextChanged;
-            textBoxVersion.TextChanged += Window_DataContextChanged;
+            textBoxPath.TextChanged += TextBox_TextChanged;
+            textBoxName.TextChanged += TextBox_TextChanged;
+            textBoxVersion.TextChanged += TextBox_TextChanged;
 
             // A new add-on starts with no allowed versions, so the border starts red. It turns
             // silver once a row is added.
             borderVersions.BorderBrush = new SolidColorBrush(Colors.Red);
         }
 
-        private void Window_DataContextChanged(object sender, TextChangedEventArgs e)
+        private void TextBox_TextChanged(object sender, TextChangedEventArgs e)
         {
             m_dataChanged = true;
         }
@@ -496,22 +496,22 @@ namespace EplAddonUtility
             textBoxVersion.GetBindingExpression(TextBox.TextProperty).UpdateSource();
         }
 
-        private void MenuItem_RemoveDotsFromNames_Click(object gSender, EventArgs gE)
+        private void MenuItem_RemoveDotsFromNames_Click(object sender, EventArgs e)
         {
             removeDotsFromNames();
         }
 
-        private void MenuItem_UpdatePaths_Click(object gSender, EventArgs gE)
+        private void MenuItem_UpdatePaths_Click(object sender, EventArgs e)
         {
             updatePaths();
         }
 
-        private void MenuItem_IncrementVersionNumbers_Click(object gSender, EventArgs gE)
+        private void MenuItem_IncrementVersionNumbers_Click(object sender, EventArgs e)
         {
             incrementVersionNumbers();
         }
 
-        private void MenuItem_UpgradeAllowedVersions_Click(object gSender, EventArgs gE)
+        private void MenuItem_UpgradeAllowedVersions_Click(object sender, EventArgs e)
         {
             upgradeAllowedVersion();
         }

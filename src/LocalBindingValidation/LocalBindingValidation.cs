@@ -31,12 +31,12 @@ namespace LocalBindingValidation
             {
                 return new ValidationResult(false, (string)Application.Current.Resources["ToolTip_Name_WithoutDots"]);
             }
-            bool isSpecialChar(char zw)
+            bool isSpecialChar(char character)
             {
                 // Characters that are not allowed in Windows file names, since the name becomes a
                 // folder.
                 string forbidden = "<>&|\\/:?*\"";
-                return forbidden.IndexOf(zw) > -1;
+                return forbidden.IndexOf(character) > -1;
             }
             for (int i = 0; i < stringValue.Length; i++)
             {
@@ -69,12 +69,12 @@ namespace LocalBindingValidation
                 {
                     return new ValidationResult(false, (string)Application.Current.Resources["ToolTip_Path_NonEmpty"]);
                 }
-                bool isSpecialChar(char zw)
+                bool isSpecialChar(char character)
                 {
                     // Unlike the name rule, backslash and colon are allowed here because they are
                     // path separators and drive markers.
                     string forbidden = "<>&|/?*\"";
-                    return forbidden.IndexOf(zw) > -1;
+                    return forbidden.IndexOf(character) > -1;
                 }
                 for (int i = 0; i < stringValue.Length; i++)
                 {
