@@ -61,9 +61,8 @@ public class Addon : INotifyPropertyChanged
                 DirectoryInfo dir = new DirectoryInfo(_path);
                 PathExists = dir.Exists;
             }
-            catch (Exception err)
+            catch (Exception)
             {
-                string msg = err.Message;
                 PathExists = false;
             }
             // PathExists already raised Path and PathExists, so these two are raised twice per

@@ -65,14 +65,14 @@ internal class OpenFolderDialog : IDisposable
         // dialog opens at its own default.
         if (InitialFolder != null)
         {
-            var riid = new Guid("43826D1E-E718-42EE-BC55-A1E261C37BFE");  //IShellItem
+            var riid = typeof(NativeMethods.IShellItem).GUID;
             if (NativeMethods.SHCreateItemFromParsingName(InitialFolder, IntPtr.Zero, ref riid, out NativeMethods.IShellItem directoryShellItem) == NativeMethods.S_OK)
                 frm.SetFolder(directoryShellItem);
         }
 
         if (DefaultFolder != null)
         {
-            var riid = new Guid("43826D1E-E718-42EE-BC55-A1E261C37BFE");  //IShellItem
+            var riid = typeof(NativeMethods.IShellItem).GUID;
             if (NativeMethods.SHCreateItemFromParsingName(DefaultFolder, IntPtr.Zero, ref riid, out NativeMethods.IShellItem directoryShellItem) == NativeMethods.S_OK)
                 frm.SetDefaultFolder(directoryShellItem);
         }
@@ -85,7 +85,7 @@ internal class OpenFolderDialog : IDisposable
             if (frm.GetResult(out shellItem) == NativeMethods.S_OK)
             {
                 IntPtr pszString;
-                if (shellItem.GetDisplayName((uint)NativeMethods.SIGDN_FILESYSPATH, out pszString) == NativeMethods.S_OK)
+                if (shellItem.GetDisplayName(NativeMethods.SIGDN_FILESYSPATH, out pszString) == NativeMethods.S_OK)
                 {
                     if (pszString != IntPtr.Zero)
                     {

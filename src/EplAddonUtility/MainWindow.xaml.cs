@@ -243,7 +243,7 @@ namespace EplAddonUtility
         #region get Current Version
         private string getCurrentVersion()
         {
-            string[] ver = System.Diagnostics.FileVersionInfo.GetVersionInfo(Assembly.GetExecutingAssembly().Location).FileVersion.ToString().Split('.');
+            string[] ver = System.Diagnostics.FileVersionInfo.GetVersionInfo(Assembly.GetExecutingAssembly().Location).FileVersion.Split('.');
             if (ver.Length >= 3)
             {
                 return ver[0] + "." + ver[1] + "." + ver[2];
@@ -2449,7 +2449,7 @@ namespace EplAddonUtility
                                             {
                                                 // ".dll" is added back on, matching the removal in
                                                 // generateXML.
-                                                m_currentAddon.Addins.Add(new Addin(val.InnerText.ToString() + ".dll"));
+                                                m_currentAddon.Addins.Add(new Addin(val.InnerText + ".dll"));
                                             }
                                         }
                                     }
@@ -2509,7 +2509,7 @@ namespace EplAddonUtility
                                         {
                                             if (val.Name == "Val" & !bIsNewVersion)
                                             {
-                                                string sScriptFile = val.InnerText.ToString().Replace("BIN\\", "");
+                                                string sScriptFile = val.InnerText.Replace("BIN\\", "");
                                                 m_currentAddon.Scripts.Add(new Script(sScriptFile));
                                             }
                                         }
@@ -2573,7 +2573,7 @@ namespace EplAddonUtility
                                                 // Only the "CFG\" prefix written by generateXML is
                                                 // removed. Paths using forward slashes are kept
                                                 // whole.
-                                                string sToolbarFile = val.InnerText.ToString().Replace(@"CFG\", "");
+                                                string sToolbarFile = val.InnerText.Replace(@"CFG\", "");
                                                 m_currentAddon.Toolbars.Add(new Toolbar(sToolbarFile));
                                             }
                                         }
